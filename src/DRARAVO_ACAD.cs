@@ -607,8 +607,7 @@ namespace PelbeZo
                     {
                         zAxis = -Vector3d.YAxis;
                     }
-                    YAxis = Vector3d.YAxis;
-                    YAxis = YAxis.RotateBy(YAngle, zAxis);
+                    YAxis = Vector3d.ZAxis;
                     if (SecIsFrontToBack)
                     {
                         XAxis = YAxis.RotateBy(-Math.PI / 2.0, zAxis);

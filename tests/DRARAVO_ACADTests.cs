@@ -162,6 +162,8 @@ namespace PelbeZo.Tests
         [InlineData("1", "0 0 0 0 0 10", "ProjectionPlane='1' YAngle='0'", "(0,0,0) - (2,1,10)")]
         [InlineData("1", "0 0 0 0 10 0", "ProjectionPlane='2' YAngle='0'", "(0,0,0) - (2,10,1)")]
         [InlineData("1", "0 0 0 10 0 0", "ProjectionPlane='2' YAngle='0'", "(0,0,-2) - (10,1,0)")]
+        [InlineData("1", "0 0 0 0 10 0", "ProjectionPlane='3' YAngle='0'", "(0,0,0) - (2,10,1)")]
+        [InlineData("1", "0 0 0 0 10 0", "ProjectionPlane='3' YAngle='1.5707963267948966'", "(0,0,-2) - (1,10,0)")]
         [InlineData("3", "0 0 0 0 0 -10", "", "(-2,0,-10) - (0,1,0)")]
         public void PlacesSectionOnMemberFrame(String Type, String Ends, String Attributes, String Box)
         {
