@@ -41,7 +41,7 @@ namespace PelbeZo
 
         /// <summary>
         /// Runs every View and Element child of the DRARAVO_ACAD root in file order. Other child
-        /// names run nothing and report using the result of the previous node. Each child must
+        /// names run nothing and are reported as failed. Each child must
         /// carry a Name attribute, because every report line reads it. A failure in one child is
         /// reported, and the loop then moves on to the next.
         /// </summary>
@@ -87,6 +87,7 @@ namespace PelbeZo
                 try
                 {
                     NodeTypeString = node.Name;
+                    ExeReault = false;
                     if (NodeTypeString == "Element")
                     {
                         ExeReault = ExecuteElement(node, ed);

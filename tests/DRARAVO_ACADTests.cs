@@ -126,8 +126,8 @@ namespace PelbeZo.Tests
         [Fact]
         public void ReportsEachNodeAndGoesOnAfterAnError()
         {
-            String Output = Exceute(Beam() + "<Element Name='Bad' ElementType='x'/>" + Beam("Next"));
-            Assert.Contains("Element-Beam 执行成功.\n命令：Element-Bad发生错误", Output);
+            String Output = Exceute(Beam() + "<Elemnt Name='Typo'/><Element Name='Bad' ElementType='x'/>" + Beam("Next"));
+            Assert.Contains("Element-Beam 执行成功.\n命令：Elemnt-Typo 执行失败.\n命令：Element-Bad发生错误", Output);
             Assert.Contains("Element-Next 执行成功", Output);
         }
 
