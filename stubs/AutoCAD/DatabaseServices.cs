@@ -52,8 +52,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             get
             {
-                Extents3d Box = new Extents3d(Outline[0], Outline[0]);
-                foreach (Point3d Point in Outline)
+                List<Point3d> Spanned = Outline;
+                Extents3d Box = new Extents3d(Spanned[0], Spanned[0]);
+                foreach (Point3d Point in Spanned)
                 {
                     Box.AddPoint(Point);
                 }

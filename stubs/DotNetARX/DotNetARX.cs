@@ -49,8 +49,9 @@ namespace DotNetARX
             Extents3d Box = Entities[0].GeometricExtents;
             foreach (Entity Item in Entities)
             {
-                Box.AddPoint(Item.GeometricExtents.MinPoint);
-                Box.AddPoint(Item.GeometricExtents.MaxPoint);
+                Extents3d ItemBox = Item.GeometricExtents;
+                Box.AddPoint(ItemBox.MinPoint);
+                Box.AddPoint(ItemBox.MaxPoint);
             }
             Vector3d Diagonal = Box.MaxPoint - Box.MinPoint;
             ViewTableRecord View = ed.GetCurrentView();
