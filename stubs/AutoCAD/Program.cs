@@ -66,7 +66,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
             StringBuilder List = new StringBuilder();
             foreach (Entity Item in HostApplicationServices.WorkingDatabase.ModelSpace)
             {
-                List.Append(Item.GetType().Name + " " + Format(Item.GeometricExtents.MinPoint - Point3d.Origin) + " - " + Format(Item.GeometricExtents.MaxPoint - Point3d.Origin) + "\n");
+                Extents3d Box = Item.GeometricExtents;
+                List.Append(Item.GetType().Name + " " + Format(Box.MinPoint - Point3d.Origin) + " - " + Format(Box.MaxPoint - Point3d.Origin) + "\n");
             }
             ViewTableRecord View = Application.DocumentManager.MdiActiveDocument.Editor.GetCurrentView();
             return List.Append("View " + Format(View.ViewDirection) + " " + Format(View.Target - Point3d.Origin) + "\n").ToString();
