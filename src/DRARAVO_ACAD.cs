@@ -486,8 +486,8 @@ namespace PelbeZo
             XAxis = XAxis.GetNormal();
             YAxis = YAxis.GetNormal();
             zAxis = zAxis.GetNormal();
-            Point3d startPoint1 = startPointIsOrigin ? startPoint : endPoint;
-            return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, startPoint1, XAxis, YAxis, zAxis);
+            Point3d origin = startPointIsOrigin ? startPoint : endPoint;
+            return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, origin, XAxis, YAxis, zAxis);
         }
 
         /// <summary>
@@ -642,8 +642,8 @@ namespace PelbeZo
             XAxis = XAxis.GetNormal();
             YAxis = YAxis.GetNormal();
             zAxis = zAxis.GetNormal();
-            Point3d startPoint1 = startPointIsOrigin ? startPoint : endPoint;
-            return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, startPoint1, XAxis, YAxis, zAxis);
+            Point3d origin = startPointIsOrigin ? startPoint : endPoint;
+            return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, origin, XAxis, YAxis, zAxis);
         }
     }
 }
