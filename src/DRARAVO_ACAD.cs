@@ -476,7 +476,7 @@ namespace PelbeZo
                     // X is the horizontal projection turned a quarter turn about world Z.
                     // SecIsFrontToBack picks the sign, which mirrors the section across its Y
                     // axis.
-                    XAxis = zAxis.RotateBy(-1.0 * Math.PI / 2.0, YAxis);
+                    XAxis = zAxis.RotateBy(-Math.PI / 2.0, YAxis);
                 }
                 else
                 {
